@@ -20,7 +20,7 @@ namespace Examples
       Database database = assembler.Assemble("Oracle", new ConnectionStringSettings("Oracle", args[1], "Devart.Data.Oracle"), null);
       using (IDataReader reader = database.ExecuteReader(CommandType.Text, args[2]))
       {
-        Program.Print(reader);
+        Program.Print(reader.FieldCount, reader.GetName, reader.GetValue, reader.Read);
       }
       return 0;
     }

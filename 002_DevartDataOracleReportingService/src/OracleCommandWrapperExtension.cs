@@ -7,7 +7,6 @@ using System.Text;
 using Microsoft.ReportingServices.DataExtensions;
 using Microsoft.ReportingServices.DataProcessing;
 using Microsoft.ReportingServices.Diagnostics;
-using Microsoft.ReportingServices.Diagnostics.Utilities;
 using System.Text.RegularExpressions;
 
 namespace Devart.Data.Oracle.ReportingServices

@@ -56,6 +56,13 @@ namespace Devart.Data.Oracle
             }
         }
 
+        public override SqliteCommand CreateCommand()
+        {
+            OracleCommand command = new OracleCommand();
+            command.Connection = this;
+            return command;
+        }
+
         public override DataTable GetSchema()
         {
             DataTable result = new DataTable("MetaDataCollections");
