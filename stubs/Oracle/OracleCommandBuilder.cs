@@ -19,8 +19,7 @@ namespace Devart.Data.Oracle
                     {
                         OracleParameter parameter = new OracleParameter();
                         parameter.ParameterName = reader.GetString(0);
-                        string dataType = reader.GetString(1);
-                        parameter.OracleDbType = dataType == "REF CURSOR" ? OracleDbType.Cursor : dataType == "NUMBER" ? OracleDbType.Number : OracleDbType.VarChar;
+                        parameter.OracleDbType = reader.GetString(1) == "REF CURSOR" ? OracleDbType.Cursor : OracleDbType.VarChar;
                         string direction = reader.GetString(2);
                         parameter.Direction = direction == "OUT" ? ParameterDirection.Output : direction == "IN/OUT" ? ParameterDirection.InputOutput : ParameterDirection.Input;
                         command.Parameters.Add(parameter);

@@ -8,7 +8,6 @@ namespace Devart.Data.Oracle
     public enum OracleDbType
     {
         VarChar,
-        Number,
         Cursor,
     }
 

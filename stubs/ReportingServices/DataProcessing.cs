@@ -10,13 +10,11 @@ namespace Microsoft.ReportingServices.DataProcessing
     {
         Text = 1,
         StoredProcedure = 4,
-        TableDirect = 512,
     }
 
     public enum CommandBehavior
     {
         SingleResult = 1,
-        SchemaOnly = 2,
     }
 
     public interface IDbConnection : IDisposable
