@@ -13,7 +13,6 @@ namespace Devart.Data.Oracle
         // Quoted literals are matched first so that a colon inside them is not taken for a bind.
         private static readonly Regex Binds = new Regex(@"'(?:[^']|'')*'|""[^""]*""|:(?<name>\w+)");
         private CommandType commandType = CommandType.Text;
-        private bool parameterCheck;
 
         public override CommandType CommandType
         {
@@ -30,13 +29,8 @@ namespace Devart.Data.Oracle
         /// <summary>Setting it to true adds one parameter for each distinct :name of the command text.</summary>
         public bool ParameterCheck
         {
-            get
-            {
-                return this.parameterCheck;
-            }
             set
             {
-                this.parameterCheck = value;
                 if (!value)
                 {
                     return;

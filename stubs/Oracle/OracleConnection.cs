@@ -33,10 +33,6 @@ namespace Devart.Data.Oracle
         /// <summary>User Id and Password stay with this connection; the rest goes to SQLite.</summary>
         public override string ConnectionString
         {
-            get
-            {
-                return base.ConnectionString;
-            }
             set
             {
                 DbConnectionStringBuilder builder = new DbConnectionStringBuilder();

@@ -26,10 +26,6 @@ namespace Microsoft.ReportingServices.DataExtensions
 
         public string ConnectionString
         {
-            get
-            {
-                return this.underlyingConnection.ConnectionString;
-            }
             set
             {
                 this.underlyingConnection.ConnectionString = value;
@@ -78,10 +74,6 @@ namespace Microsoft.ReportingServices.DataExtensions
 
         public string CommandText
         {
-            get
-            {
-                return this.underlyingCommand.CommandText;
-            }
             set
             {
                 this.underlyingCommand.CommandText = value;
@@ -218,10 +210,6 @@ namespace Microsoft.ReportingServices.DataExtensions
 
         public object Value
         {
-            get
-            {
-                return this.underlyingParameter.Value;
-            }
             set
             {
                 this.underlyingParameter.Value = value;

@@ -19,7 +19,7 @@ namespace Microsoft.ReportingServices.DataProcessing
 
     public interface IDbConnection : IDisposable
     {
-        string ConnectionString { get; set; }
+        string ConnectionString { set; }
 
         string LocalizedName { get; }
 
@@ -37,7 +37,7 @@ namespace Microsoft.ReportingServices.DataProcessing
 
     public interface IDbCommand
     {
-        string CommandText { get; set; }
+        string CommandText { set; }
 
         CommandType CommandType { get; set; }
 
@@ -57,7 +57,7 @@ namespace Microsoft.ReportingServices.DataProcessing
     {
         string ParameterName { get; set; }
 
-        object Value { get; set; }
+        object Value { set; }
     }
 
     public interface IDataMultiValueParameter : IDataParameter
