@@ -56,6 +56,12 @@ namespace Tests
                 OracleCommand underlying = (OracleCommand)((CommandWrapper)command).UnderlyingCommand;
                 Assert.Equal(text, underlying.CommandText);
                 Assert.Equal(new[] { "DEPTS", "MINNO" }, underlying.Parameters.Cast<OracleParameter>().Select(p => p.ParameterName));
+
+                // A name at the end of the text is expanded too.
+                IDbCommand last = connection.CreateCommand();
+                last.CommandText = "select ENAME from EMP where DEPTNO = :DEPTS";
+                Add(last, "DEPTS", null, 20);
+                Assert.Equal(new object[] { "SMITH" }, FirstColumn(last));
             }
         }
 
@@ -70,6 +76,17 @@ namespace Tests
 
                 Add(command, "DEPTS", null, 10, 30);
                 Assert.Equal(new object[] { "ALLEN", "CLARK", "KING" }, FirstColumn(command));
+
+                // Without multi-value parameters the bound cursor is still taken off after each run.
+                IDbCommand single = connection.CreateCommand();
+                single.CommandType = CommandType.StoredProcedure;
+                single.CommandText = "EMPS_OF";
+                ((IDbCommandAnalysis)single).GetParameters();
+                Add(single, "DEPTS", "20");
+                Assert.Equal(new object[] { "SMITH" }, FirstColumn(single));
+                Assert.Equal(new object[] { "SMITH" }, FirstColumn(single));
+                OracleCommand underlying = (OracleCommand)((CommandWrapper)single).UnderlyingCommand;
+                Assert.Equal(new[] { "DEPTS" }, underlying.Parameters.Cast<OracleParameter>().Select(p => p.ParameterName));
             }
         }
 

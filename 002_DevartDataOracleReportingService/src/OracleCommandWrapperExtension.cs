@@ -40,10 +40,10 @@ namespace Devart.Data.Oracle.ReportingServices
               System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.ExplicitCapture | System.Text.RegularExpressions.RegexOptions.Compiled | System.Text.RegularExpressions.RegexOptions.Singleline;
 
           string escapedSymbols = System.Text.RegularExpressions.Regex.Escape(@"-+()#,:&*/\^<=>");
-          // The name must be bounded by whitespace or one of these symbols on both sides, so ":p"
-          // does not match inside ":p2"; a name at the very start or end of the text has no
-          // delimiter there and is not replaced.
-          string regexDelimiterMatch = @"([" + escapedSymbols + @"\s])";
+          // The name must be bounded by whitespace, one of these symbols or the start or end of the
+          // text on both sides, so ":p" does not match inside ":p2". The bounds are lookarounds, so
+          // a delimiter between two occurrences serves both.
+          string regexDelimiterMatch = @"[" + escapedSymbols + @"\s]";
 
           // For stored procedures the generated value string is assigned to the parameter itself
           // and the command text is left unchanged.
@@ -75,7 +75,7 @@ namespace Devart.Data.Oracle.ReportingServices
                           System.Text.RegularExpressions.Regex.Escape(":" + multiValueParm.ParameterName) + ")";
 
                       System.Text.RegularExpressions.MatchCollection matches =
-                          new Regex(regexDelimiterMatch + escapedParmRegEx + regexDelimiterMatch, regexOptions).Matches(commandText.ToString());
+                          new Regex("(?<=^|" + regexDelimiterMatch + ")" + escapedParmRegEx + "(?=$|" + regexDelimiterMatch + ")", regexOptions).Matches(commandText.ToString());
 
                       if (matches.Count > 0)
                       {
@@ -84,10 +84,9 @@ namespace Devart.Data.Oracle.ReportingServices
                           for (int i = matches.Count - 1; i >= 0; i--)
                           {
                               string text = (matches[i]).Result("${ParameterName}");
-                              // Each match starts with the delimiter character before the name, so
-                              // the name itself begins at Index + 1.
-                              commandText.Remove(matches[i].Index + 1, text.Length);
-                              commandText.Insert(matches[i].Index + 1, multiValueParmToken);
+                              // The delimiters are not part of the match, so the name begins at Index.
+                              commandText.Remove(matches[i].Index, text.Length);
+                              commandText.Insert(matches[i].Index, multiValueParmToken);
                           }
                       }
 
@@ -123,7 +122,7 @@ namespace Devart.Data.Oracle.ReportingServices
           try
           {
               // The command is rewritten only for this execution; the finally block restores the
-              // saved text and parameters when anything was expanded.
+              // saved text and parameters when anything was expanded or bound.
               parmsSwapped = this.RewriteMultiValueParameters(sysParameterCount, Microsoft.ReportingServices.DataExtensions.CommandWrapper.ServerType.Oracle);
 
               // Cursor output parameters found by GetParameters are bound here because they are
@@ -141,9 +140,9 @@ namespace Devart.Data.Oracle.ReportingServices
           }
           finally
           {
-              // When nothing was expanded the command was not changed, so there is nothing to
-              // restore.
-              if (parmsSwapped)
+              // When nothing was expanded and no cursor parameter was bound the command was not
+              // changed, so there is nothing to restore.
+              if (parmsSwapped || this.cursorParameters.Count > 0)
               {
                   this.RestoreCommandObject(originalParameters, sysParameterCount, commandText);
               }
