@@ -83,7 +83,7 @@ namespace Devart.Data.Oracle.ReportingServices
                           // stay valid while the text changes length.
                           for (int i = matches.Count - 1; i >= 0; i--)
                           {
-                              string text = (matches[i]).Result("${ParameterName}");
+                              string text = matches[i].Result("${ParameterName}");
                               // The delimiters are not part of the match, so the name begins at Index.
                               commandText.Remove(matches[i].Index, text.Length);
                               commandText.Insert(matches[i].Index, multiValueParmToken);

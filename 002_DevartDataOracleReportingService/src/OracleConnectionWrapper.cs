@@ -16,7 +16,7 @@ namespace Devart.Data.Oracle.ReportingServices
             : base(new OracleConnection())
         {
           // The object created here is not kept or used again.
-          ProviderVersionInformation versInfo = new ProviderVersionInformation();
+          new ProviderVersionInformation();
         }
 
         public override string LocalizedName
@@ -45,14 +45,14 @@ namespace Devart.Data.Oracle.ReportingServices
         {
             set
             {
-                ((OracleConnection)(UnderlyingConnection)).Password = value;
+                ((OracleConnection)UnderlyingConnection).Password = value;
             }
         }
 
         /// <summary>Set User ID</summary>
         public string UserName
         {
-            set { ((OracleConnection)(UnderlyingConnection)).UserId = value; }
+            set { ((OracleConnection)UnderlyingConnection).UserId = value; }
         }
 
         /// <summary>

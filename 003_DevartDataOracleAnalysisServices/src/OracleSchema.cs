@@ -24,24 +24,22 @@ namespace Devart.Data.Oracle.AnalysisServices
       if (restrictionValues == null || restrictionValues.Length == 0)
         return null;
 
-      string[] result = null;
-
       // Too few restrictions for a collection make the indexing throw, and that error is replaced
       // with a single message about the restriction count.
       try
       {
         if(collectionName == "Tables")
-          return (new string[] { null, restrictionValues[0], restrictionValues[1], null });
+          return new string[] { null, restrictionValues[0], restrictionValues[1], null };
         if(collectionName == "Views")
-          return (new string[] { null, restrictionValues[0], restrictionValues[1] });
+          return new string[] { null, restrictionValues[0], restrictionValues[1] };
         if (collectionName == "Columns")
-          return (new string[] { null, restrictionValues[0], restrictionValues[1], restrictionValues[2] });
+          return new string[] { null, restrictionValues[0], restrictionValues[1], restrictionValues[2] };
         // Index 1 from the designer moves to the last position and index 2 moves ahead of it. For
         // example, {"S", "K", "T"} becomes {null, "S", "T", null, "K"}.
         if (collectionName == "UniqueKeys")
-          return (new string[] { null, restrictionValues[0], restrictionValues[2], null, restrictionValues[1] });
+          return new string[] { null, restrictionValues[0], restrictionValues[2], null, restrictionValues[1] };
         if(collectionName == "UniqueKeyColumns")
-          return (new string[] { null, restrictionValues[0], restrictionValues[2], null, restrictionValues[1] });
+          return new string[] { null, restrictionValues[0], restrictionValues[2], null, restrictionValues[1] };
         if(collectionName == "ForeignKeys" || collectionName == "ForeignKeyColumns")
           return restrictionValues; 
       }
@@ -51,7 +49,7 @@ namespace Devart.Data.Oracle.AnalysisServices
       }
       
       // Collections not named above return null, which leaves them unfiltered.
-      return result;
+      return null;
     }
 
     [StrongNameIdentityPermission(SecurityAction.InheritanceDemand, PublicKey = "0024000004800000" +
@@ -110,7 +108,7 @@ namespace Devart.Data.Oracle.AnalysisServices
       {
         // Without restrictions, the tables are limited to the upper-cased user id of the
         // connection, which assumes it is an OracleConnection and that UserId is not null.
-        result = this.dbConnection.GetSchema(collectionName, restrictionValues ?? new string[] { (((OracleConnection)dbConnection).UserId).ToUpper() });
+        result = this.dbConnection.GetSchema(collectionName, restrictionValues ?? new string[] { ((OracleConnection)dbConnection).UserId.ToUpper() });
         // The renames expect these exact provider column names, and a column that is missing makes
         // the indexer return null and the rename throw.
         result.Columns["Schema"].ColumnName = "SchemaName";
