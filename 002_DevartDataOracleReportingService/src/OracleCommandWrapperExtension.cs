@@ -168,10 +168,10 @@ namespace Devart.Data.Oracle.ReportingServices
               //Now walk through all the parameters and add them into the result.
               foreach (OracleParameter p in cmd.Parameters)
               {
-                  Microsoft.ReportingServices.DataExtensions.ParameterWrapper a = new AnalysisParameterWrapper(p);
-                  a.ParameterName = p.ParameterName;
+                  Microsoft.ReportingServices.DataExtensions.ParameterWrapper parameterWrapper = new AnalysisParameterWrapper(p);
+                  parameterWrapper.ParameterName = p.ParameterName;
 
-                  result.Add(a);
+                  result.Add(parameterWrapper);
               }
 
               // The parsed parameters are used only for listing and are cleared so they are not
@@ -182,9 +182,9 @@ namespace Devart.Data.Oracle.ReportingServices
           {
               foreach (OracleParameter p in GetStoredProcedureParameters())
               {
-                  Microsoft.ReportingServices.DataExtensions.ParameterWrapper a = new AnalysisParameterWrapper(p);
+                  Microsoft.ReportingServices.DataExtensions.ParameterWrapper parameterWrapper = new AnalysisParameterWrapper(p);
 
-                  result.Add(a);
+                  result.Add(parameterWrapper);
               }
           }
 
